@@ -84,8 +84,8 @@ namespace SyncUtility {
         }
 
         private static void InitPrism() {
-            IPrismBootstapper bootstapper = InjectionContainer.GetInstance<IPrismBootstapper>();
-            bootstapper.InitializePrism();
+            IPrismBootstrapper bootstrapper = InjectionContainer.GetInstance<IPrismBootstrapper>();
+            bootstrapper.InitializePrism();
         }
 
         private static void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e) {

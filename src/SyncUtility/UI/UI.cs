@@ -19,11 +19,11 @@ namespace SyncUtility.UI {
         }
     }
 
-    public interface IPrismBootstapper {
+    public interface IPrismBootstrapper {
         void InitializePrism();
     }
 
-    public class PrismBootstapper : UnityBootstrapper, IPrismBootstapper {
+    public class PrismBootstrapper : UnityBootstrapper, IPrismBootstrapper {
         public void InitializePrism() {
             Run();
         }
